@@ -218,6 +218,9 @@ public class Main : MonoBehaviour {
 			case "perfectplay":
 				perfectplay = boolvalue;
 				break;
+			case "fpscounter":
+				fpscounter = boolvalue;
+				break;
 			case "invisiblemode":
 				invisiblemode = boolvalue;
 				break;
@@ -736,7 +739,7 @@ public class Main : MonoBehaviour {
 		longestcombo = 0;
 		score = 0;
 		string powerString = "Energy: ";
-		for(int i=0; i<POWER_DEFAULT; i++) {
+		for(int i=1; i<POWER_DEFAULT; i++) {
 			if(currentpower > (i*2) - 1) {
 				powerString = powerString + "I";
 			} else {

@@ -16,7 +16,7 @@ public class EnergyBarTests {
 		Assert.Contains(host.lines, l => l.Contains("| FPS: "));
 	}
 
-	public static int Marks(string line) {
+	static int Marks(string line) {
 		return line.Split(" | ").First(shown => shown.StartsWith("Energy: ")).Count(c => c == 'I');
 	}
 }

@@ -21,6 +21,11 @@ public static class Song {
 		return host;
 	}
 
+	//The names of the objects that the game cloned into the scene
+	public static string[] Clones() {
+		return UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.GameObject)).Select(o => o.name).Where(name => name.EndsWith("(Clone)")).OrderBy(name => name).ToArray();
+	}
+
 	//Format 1: an empty tempo track, then the notes' track. 500 ticks a quarter note at the default
 	//tempo make a tick one millisecond; each note ends 10 ms later by a running-status note-on of
 	//velocity 0.

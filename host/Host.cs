@@ -108,8 +108,8 @@ public class Host {
 		foreach(MonoBehaviour behaviour in behaviours.Where(started.Add)) {
 			Call(behaviour, "Start");
 		}
+		GUI.shown.Clear();
 		foreach(string method in new string[] { "Update", "OnRenderObject", "OnGUI" }) {
-			GUI.shown.Clear();
 			foreach(MonoBehaviour behaviour in behaviours) {
 				Call(behaviour, method);
 			}

@@ -49,7 +49,7 @@ public class NoteTests {
 		Assert.Equal(new[] { "C", "D", "E" }, new[] { "1.000", "1.500", "2.000" }.Select(time => host.lines.First(l => l.StartsWith(time)).Split(" | ")[^2]));
 		Assert.Equal(new[] { "Cloud_A(Clone)", "Cloud_F(Clone)", "Cloud_G(Clone)", "Object_C(Clone)", "Object_D(Clone)", "Object_E(Clone)" }, Song.Clones());
 		//The hit F sent its Object_E flying
-		Assert.True(GameObject.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Single(t => t.gameObject.name == "Object_E(Clone)").position.y > 0);
+		Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Single(t => t.gameObject.name == "Object_E(Clone)").position.y > 0);
 		Assert.Equal("SkyBG_night", host.main.background.renderer.material.mainTexture.name);
 		Assert.Equal(0.25f, Camera.main.backgroundColor.r);
 	}

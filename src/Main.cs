@@ -156,8 +156,8 @@ public class Main : MonoBehaviour {
 		configPath = "/sdcard/PPTracks/config.ini";
 		// Any failure to open or read the file leaves every setting at its default.
 		try {
-			FileStream f = new FileStream(configPath, FileMode.Open);
-			StreamReader r = new StreamReader(f);
+			using FileStream f = new FileStream(configPath, FileMode.Open);
+			using StreamReader r = new StreamReader(f);
 			while(!r.EndOfStream) {
 				LoadSetting(r.ReadLine());
 			}

@@ -978,11 +978,11 @@ public class Main : MonoBehaviour {
 			
 			// Each percentage is rounded to a whole number. With 40 notes and 3 misses that is
 			// round(7.5) = 8.
-			float m = Mathf.Round((float)misses / (float)notesHit.Length * 100);
-			float g = Mathf.Round((float)goods / (float)notesHit.Length * 100);
-			float gr = Mathf.Round((float)greats / (float)notesHit.Length * 100);
-			float p = Mathf.Round((float)perfects / (float)notesHit.Length * 100);
-			float mc = Mathf.Round((float)longestcombo / (float)notesHit.Length * 100);
+			float m = Mathf.Round((float)misses / notesHit.Length * 100);
+			float g = Mathf.Round((float)goods / notesHit.Length * 100);
+			float gr = Mathf.Round((float)greats / notesHit.Length * 100);
+			float p = Mathf.Round((float)perfects / notesHit.Length * 100);
+			float mc = Mathf.Round((float)longestcombo / notesHit.Length * 100);
 
 			LayerController control = Camera.mainCamera.GetComponent<LayerController>();
 			control.StartStopScolling(false);
@@ -1046,15 +1046,15 @@ public class Main : MonoBehaviour {
 		case HitQuality.good :
 			// Points grow with the cube root of combo+1. Example: a perfect that brings the combo
 			// to 7 gives cbrt(8) * 2000 = 4000. A good neither raises nor resets the combo.
-			score = score + (long)(System.Math.Pow((double)(combo+1), 1.0/3.0) * 1000);
+			score = score + (long)(System.Math.Pow(combo+1, 1.0/3.0) * 1000);
 			break;
 		case HitQuality.great :
 			combo++;
-			score = score + (long)(System.Math.Pow((double)(combo+1), 1.0/3.0) * 1500);
+			score = score + (long)(System.Math.Pow(combo+1, 1.0/3.0) * 1500);
 			break;
 		case HitQuality.perfect :
 			combo++;
-			score = score + (long)(System.Math.Pow((double)(combo+1), 1.0/3.0) * 2000);
+			score = score + (long)(System.Math.Pow(combo+1, 1.0/3.0) * 2000);
 			break;
 		}
 		if(longestcombo < combo) {

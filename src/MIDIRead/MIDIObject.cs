@@ -91,7 +91,7 @@ namespace MIDIRead {
 			byte b;
 			do {
 				b = data[at++];
-				value = value << 7 | (long)(b & 0x7F);
+				value = value << 7 | (b & 0x7F);
 			} while((b & 0x80) != 0);
 			return value;
 		}
